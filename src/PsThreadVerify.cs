@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+using PalmSecure;
+using PalmSecure.util;
+
+// スレッドクラス
+namespace ValraRio
+{
+    class PsThreadVerify : PsThreadBase
+    {
+        /// <summary>
+        /// ベリファイ(スレッド内処理)
+        /// </summary>
+        /// <param name="obj">THREAD_PARAM_TBL</param>
+        public void Ps_Sample_Apl_CS_ThreadProc(Object obj)
+        {
+            // This cast sits outside the try, so a parameter of another type throws on the worker
+            // thread.
+            THREAD_PARAM_TBL clThreadParam = (THREAD_PARAM_TBL)obj;
+
+            // スレッド戻り値
+            PS_THREAD_RESULT ret = new PS_THREAD_RESULT();
+
+            uint wait = 0;
+
+            try
+            {
+                // A non-numeric setting throws here and goes straight to the outer catch, before
+                // any attempt.
+                int retryCount = int.Parse(PsFileAccessor.g_clSetting.NumberOfRetry);
+
+                // The user ID is added once per run, not once per attempt.
+                ret.userId.Add(clThreadParam.userId);
+
+                // テンプレートデータ(BIR)の取得
+                string filePath = string.Format("{0}\\Data\\{1}{2}_{3}.dat", clThreadParam.dialog.m_ModulePath, PsDataManager.m_sensorType, PsDataManager.m_dataType, clThreadParam.userId);
+                FileStream fileObject = null;
+                byte[] brData = null;
+                DNET_BioAPI_INPUT_BIR clInputBIR = new DNET_BioAPI_INPUT_BIR();
+                clInputBIR.Form = PalmSecureConstant.DNET_BioAPI_FULLBIR_INPUT;
+
+                try
+                {
+                    // FileMode.Open throws if the template file is missing. The message is shown,
+                    // clInputBIR.BIR stays unassigned, and the loop still runs.
+                    fileObject = new FileStream(filePath, System.IO.FileMode.Open);
+                    brData = new byte[fileObject.Length];
+                    fileObject.Read(brData, 0, brData.Length);
+                    clInputBIR.BIR = PalmSecureHelper.convertByteToBIR(brData);
+                }
+                catch (PalmSecureException e1)
+                {
+                    // デバイスからのデータ解析に失敗しました
+                    MessageBox.Show(e1.Message + "Error No: " + e1.ErrNumber);
+                }
+                catch (Exception e2)
+                {
+                    MessageBox.Show(e2.Message);
+                }
+                finally
+                {
+                    // fileObject is null when the constructor threw, so the check avoids a second
+                    // exception inside finally.
+                    if (fileObject != null)
+                    {
+                        fileObject.Dispose();
+                    }
+                }
+
+                // ベリファイ回数分ループ
+                for (int retry = 0; retry <= retryCount; retry++)
+                {
+                    clThreadParam.dialog.Ps_Sample_Apl_CS_SetWorkMessage(22, retry + 1, 0);
+
+                    // 認証情報取得間隔の待機
+                    if (retry > 0)
+                    {
+                        // リトライ中のガイダンスを表示する。
+                        clThreadParam.dialog.Ps_Sample_Apl_CS_SetGuidance(PsFileAccessor.g_clLang.Guidance.RetryTransaction, false, null);
+
+                        // Sleeping in 100 ms steps lets a cancel be noticed within about 100 ms. A
+                        // configured time of 1000 gives 10 sleeps, and 250 gives 3, since the last
+                        // step rounds up.
+                        wait = 0; // 任意単位でスリープしたいので0初期化
+                        while (!clThreadParam.dialog.m_CancelFlg)
+                        {
+                            // 0.1 秒単位でスリープする
+                            if (wait < clThreadParam.dialog.m_PsFileAcsIni.Ps_Sample_Apl_CS_GetApiIfParamSleepTime())
+                            {
+                                Thread.Sleep(100);
+                                wait += 100;
+                            }
+                            else
+                            {
+                                break;
+                            }
+                        }
+                    }
+
+                    // キャンセルボタン押下時の処理
+                    if (clThreadParam.dialog.m_CancelFlg)
+                    {
+                        break;
+                    }
+
+                    // This holds the zero-based index of the last attempt that reached the device,
+                    // not the number of attempts.
+                    ret.retryCnt = retry;
+
+                    //ベリファイ実行
+                    int module_index = 0;
+                    int callbackCtx = PalmSecureConstant.DNET_PvAPI_MATCHING_LEVEL_NORMAL;
+                    uint authEvt = PalmSecureConstant.DNET_BioAPI_FALSE;
+                    int idUser = 0;
+                    uint idSuccess = 0;
+                    int subFactorOfMatchedEntry = 0;
+                    int totalMatchedEntry = 0;
+                    int errInfo = 0;
+
+                    try
+                    {
+                        ret.result = clThreadParam.dialog.m_PalmSecureIf.DNET_BioAPI_Verify(
+                          clThreadParam.dialog.m_ModuleHandle,	// 生体認証デバイスエンジンハンドル
+                          ref module_index,						// 生体認証データベース識別子
+                          ref callbackCtx,						// ユーザーが指定する文脈情報
+                          ref authEvt,							// 認証イベント(BioAPIBool)
+                          clInputBIR,							// 入力BIR
+                          ref idUser,							// ユーザーID(BioAPIUnit ID)
+                          ref idSuccess,							// 認証に成功したユーザーID(BioAPIUnit ID)
+                          ref subFactorOfMatchedEntry,			// 認証に成功したエントリのSubFactor
+                          ref totalMatchedEntry,					// 認証に成功したエントリの総数
+                          (DNET_BioAPI_DATA)null,					// 認証情報(BioAPIData)
+                          0,										// タイムアウト(ms)
+                          ref errInfo								// デバイス固有のエラー情報(0x003XXXXX)
+                        );
+                    }
+                    catch (PalmSecureException e1)
+                    {
+                        // デバイスからの認証結果取得に失敗しました
+                        MessageBox.Show(e1.Message + "Error No: " + e1.ErrNumber);
+                        break;
+                    }
+
+                    // キャンセルボタン押下時の処理
+                    if (clThreadParam.dialog.m_CancelFlg)
+                    {
+                        break;
+                    }
+
+                    // ベリファイ失敗
+                    if (ret.result != PalmSecureConstant.DNET_BioAPI_OK)
+                    {
+                        // 詳細エラー情報取得
+                        clThreadParam.dialog.m_PalmSecureIf.DNET_PvAPI_GetErrorInfo(ret.errInfo);
+
+                        // 詳細メッセージ表示
+                        clThreadParam.dialog.Ps_Sample_Apl_CS_ErrorMessage(ret.errInfo);
+                        break;
+                    }
+
+                    // クロージャ渡し用シルエット情報解放
+                    if (ret.info.data != null)
+                    {
+                        ret.info.data.Dispose();
+                        ret.info.data = null;
+                    }
+
+                    // クロージャ渡し用のシルエット保存
+                    // スレッドが終了する前に削除すること
+                    ret.info.data = new MemoryStream(clThreadParam.dialog.m_SilhouetteInfo.ToArray());
+
+                    // マッチング結果判定
+                    if (idSuccess == PalmSecureConstant.DNET_BioAPI_TRUE)
+                    {
+                        // ベリファイ成功
+                        ret.authenticated = true;
+                        break;
+                    }
+                }
+
+                // ベリファイ
+                // スレッド終了
+                clThreadParam.dialog.Ps_Sample_Apl_CS_EndVerify(ret);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}
