@@ -21,6 +21,30 @@ namespace ValraRio
 		public ErrorMessageData ErrorMessage = new ErrorMessageData();		
 	}
 	
+	public class MainDialogData
+	{
+		// 画面表示
+		public string Title = "BrideLia";
+		public string Cancel = "Cancel";
+
+		// センサー名
+		public string SensorName0 = "A451H";
+		public string SensorName1 = "1100";
+		public string SensorName2 = "V100D";
+		public string SensorName3 = "V100";
+		public string SensorName4 = "1200";
+		public string SensorName5 = "1200B";
+		public string SensorName6 = "S3200";
+		public string SensorName7 = "S3250";
+		public string SensorName8 = "S3200 M";
+		public string SensorName9 = "S5250";
+		public string SensorNameC = "C931";
+
+		// ガイドモード名
+		public string GuideMode0 = "Guide Mode 01";
+		public string GuideMode1 = "Guide Mode 26";
+	}
+
 	/// <summary>
 	/// Strings with {0} or {1} are string.Format templates. A translation must keep the same
 	/// placeholders, or formatting throws or drops values.
@@ -284,6 +308,31 @@ namespace ValraRio
 		    {
 		        g_clSetting.EnableCapture = clSetting.EnableCapture;
 		    }
+		}
+	}
+	
+	public class PsFileAccessorIni
+	{
+		/// <summary>
+		/// Read from the PalmSecure subfolder of the module path, beside the language file.
+		/// </summary>
+		public const string PS_FILENAME = "BrideLia.ini";
+		/// <summary>
+		/// 設定ファイルを読込
+		/// </summary>
+		public void Ps_Sample_Apl_CS_Read(string m_ModulePath)
+		{
+			// 設定ファイルを読み込みます
+			PsFileAccessor clFAcc = new PsFileAccessor();
+			clFAcc.Ps_Sample_Apl_CS_ReadIni(m_ModulePath + "\\PalmSecure\\" + PS_FILENAME);
+		}
+
+		/// <summary>
+		/// リトライ前の待機時間(ms)を取得
+		/// </summary>
+		public uint Ps_Sample_Apl_CS_GetApiIfParamSleepTime()
+		{
+			return uint.Parse(PsFileAccessor.g_clSetting.SleepTime);
 		}
 	}
 	
