@@ -52,7 +52,7 @@ namespace ValraRio
 		/// <summary>
 		/// 実行ファイルのフォルダ
 		/// </summary>
-		public string m_ModulePath = Application.StartupPath;
+		public string m_ModulePath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
 
 		/// <summary>
 		/// 言語ファイル
