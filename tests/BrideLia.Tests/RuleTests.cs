@@ -23,32 +23,23 @@ namespace BrideLia.Tests
             }
         }
 
-        [Fact]
-        public void ReadIni_KeepsDefaultsForValuesOutOfRange()
+        [Theory]
+        // Out of range: each value keeps its default.
+        [InlineData("2", "-1", "31", "-1", "-5", "0", "1", "2", "2", "1000")]
+        [InlineData("-1", "2", "0", "-1", "-1", "0", "1", "2", "2", "1000")]
+        // At the edges of the range: each value is taken.
+        [InlineData("1", "0", "30", "0", "0", "1", "0", "30", "0", "0")]
+        [InlineData("0", "1", "1", "9", "5", "0", "1", "1", "9", "5")]
+        public void ReadIni_TakesOnlyValuesInRange(string guideMode, string extendedMode, string maxResults,
+            string numberOfRetry, string sleepTime, string expGuideMode, string expExtendedMode,
+            string expMaxResults, string expNumberOfRetry, string expSleepTime)
         {
-            SettingData setting = ReadIni("<GuideMode>2</GuideMode><GExtendedMode>-1</GExtendedMode>"
-                + "<MaxResults>31</MaxResults><NumberOfRetry>-1</NumberOfRetry><SleepTime>-5</SleepTime>");
+            SettingData setting = ReadIni(string.Format("<GuideMode>{0}</GuideMode><GExtendedMode>{1}</GExtendedMode>"
+                + "<MaxResults>{2}</MaxResults><NumberOfRetry>{3}</NumberOfRetry><SleepTime>{4}</SleepTime>",
+                guideMode, extendedMode, maxResults, numberOfRetry, sleepTime));
 
-            Assert.Equal("0", setting.GuideMode);
-            Assert.Equal("1", setting.GExtendedMode);
-            Assert.Equal("2", setting.MaxResults);
-            Assert.Equal("2", setting.NumberOfRetry);
-            Assert.Equal("1000", setting.SleepTime);
-            Assert.Equal("2", ReadIni("<MaxResults>0</MaxResults>").MaxResults);
-        }
-
-        [Fact]
-        public void ReadIni_TakesValuesAtTheEdgesOfTheirRange()
-        {
-            SettingData setting = ReadIni("<GuideMode>1</GuideMode><GExtendedMode>0</GExtendedMode>"
-                + "<MaxResults>30</MaxResults><NumberOfRetry>0</NumberOfRetry><SleepTime>0</SleepTime>");
-
-            Assert.Equal("1", setting.GuideMode);
-            Assert.Equal("0", setting.GExtendedMode);
-            Assert.Equal("30", setting.MaxResults);
-            Assert.Equal("0", setting.NumberOfRetry);
-            Assert.Equal("0", setting.SleepTime);
-            Assert.Equal("1", ReadIni("<MaxResults>1</MaxResults>").MaxResults);
+            Assert.Equal(new[] { expGuideMode, expExtendedMode, expMaxResults, expNumberOfRetry, expSleepTime },
+                new[] { setting.GuideMode, setting.GExtendedMode, setting.MaxResults, setting.NumberOfRetry, setting.SleepTime });
         }
 
         [Fact]
