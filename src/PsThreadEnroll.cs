@@ -408,9 +408,10 @@ namespace ValraRio
                         break;
                     }
 
-                    // ユーザ中断処理の側で異常時の処理を行なうのでここでは処理無し
+                    // 認証作業中にキャンセルされたら未登録なので失敗とする
                     if (clThreadParamTbl.dialog.m_CancelFlg)
                     {
+                        clThreadResultTBL.authenticated = false;
                         break;
                     }
 

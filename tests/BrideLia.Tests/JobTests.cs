@@ -126,5 +126,21 @@ namespace BrideLia.Tests
             Assert.Equal("ERROR", result);
             Assert.Empty(RegisteredUsers());
         }
+
+        [Fact]
+        public void Cancel_DuringSecondEnrollmentTest_WritesError()
+        {
+            // The first test verification has matched when the retry guidance shows.
+            string result = Run(Palm("erin"), new[] { "ENROLL", "erin" }, (window, text) =>
+            {
+                if (text == PsFileAccessor.g_clLang.Guidance.RetryTransaction)
+                {
+                    ((Button)window.Controls["m_ButtonCancel"]).PerformClick();
+                }
+            });
+
+            Assert.Equal("ERROR", result);
+            Assert.Empty(RegisteredUsers());
+        }
     }
 }
