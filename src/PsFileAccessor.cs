@@ -262,29 +262,27 @@ namespace ValraRio
 		    {
 		        g_clSetting.ApplicationKey = clSetting.ApplicationKey;
 		    }
-		    // The empty-string test keeps "" from reaching int.Parse. A non-numeric value such as
-		    // "on" still throws FormatException, and one beyond int range throws
-		    // OverflowException. Neither is caught, and fields checked earlier have already been
-		    // copied.
-		    if ((clSetting.GuideMode != null) && (clSetting.GuideMode != "") && (0 <= int.Parse(clSetting.GuideMode)) && (int.Parse(clSetting.GuideMode) <= 1))
+		    // A value that is not a number, such as "on", or one beyond int range fails TryParse and
+		    // keeps its default; the later settings are still read.
+		    if ((clSetting.GuideMode != null) && (clSetting.GuideMode != "") && int.TryParse(clSetting.GuideMode, out int iGuideMode) && (0 <= iGuideMode) && (iGuideMode <= 1))
 		    {
 		        g_clSetting.GuideMode = clSetting.GuideMode;
 		    }
-		    if ((clSetting.GExtendedMode != null) && (clSetting.GExtendedMode != "") && (0 <= int.Parse(clSetting.GExtendedMode)) && (int.Parse(clSetting.GExtendedMode) <= 1))
+		    if ((clSetting.GExtendedMode != null) && (clSetting.GExtendedMode != "") && int.TryParse(clSetting.GExtendedMode, out int iGExtendedMode) && (0 <= iGExtendedMode) && (iGExtendedMode <= 1))
 		    {
 		        g_clSetting.GExtendedMode = clSetting.GExtendedMode;
 		    }
 		    // The accepted range is 1 to 30. For example, "31" or "0" leaves the default "2".
-		    if ((clSetting.MaxResults != null) && (clSetting.MaxResults != "") && (0 < int.Parse(clSetting.MaxResults)) && (int.Parse(clSetting.MaxResults) < 31))
+		    if ((clSetting.MaxResults != null) && (clSetting.MaxResults != "") && int.TryParse(clSetting.MaxResults, out int iMaxResults) && (0 < iMaxResults) && (iMaxResults < 31))
 		    {
 		        g_clSetting.MaxResults = clSetting.MaxResults;
 		    }
 		    // Only negatives are rejected; there is no upper limit.
-		    if ((clSetting.NumberOfRetry != null) && (clSetting.NumberOfRetry != "") && (0 <= int.Parse(clSetting.NumberOfRetry)))
+		    if ((clSetting.NumberOfRetry != null) && (clSetting.NumberOfRetry != "") && int.TryParse(clSetting.NumberOfRetry, out int iNumberOfRetry) && (0 <= iNumberOfRetry))
 		    {
 		        g_clSetting.NumberOfRetry = clSetting.NumberOfRetry;
 		    }
-		    if ((clSetting.LogMode != null) && (clSetting.LogMode != "") && (0 <= int.Parse(clSetting.LogMode)) && (int.Parse(clSetting.LogMode) <= 1))
+		    if ((clSetting.LogMode != null) && (clSetting.LogMode != "") && int.TryParse(clSetting.LogMode, out int iLogMode) && (0 <= iLogMode) && (iLogMode <= 1))
 		    {
 		        g_clSetting.LogMode = clSetting.LogMode;
 		    }
@@ -294,17 +292,17 @@ namespace ValraRio
 		    {
 		        g_clSetting.LogFolderPath = clSetting.LogFolderPath;
 		    }
-		    if ((clSetting.SilhouetteMode != null) && (clSetting.SilhouetteMode != "") && (0 <= int.Parse(clSetting.SilhouetteMode)) && (int.Parse(clSetting.SilhouetteMode) <= 1))
+		    if ((clSetting.SilhouetteMode != null) && (clSetting.SilhouetteMode != "") && int.TryParse(clSetting.SilhouetteMode, out int iSilhouetteMode) && (0 <= iSilhouetteMode) && (iSilhouetteMode <= 1))
 		    {
 		        g_clSetting.SilhouetteMode = clSetting.SilhouetteMode;
 		    }
 		    // Only negatives are rejected; there is no upper limit.
-		    if ((clSetting.SleepTime != null) && (clSetting.SleepTime != "") && (0 <= int.Parse(clSetting.SleepTime)))
+		    if ((clSetting.SleepTime != null) && (clSetting.SleepTime != "") && int.TryParse(clSetting.SleepTime, out int iSleepTime) && (0 <= iSleepTime))
 		    {
 		        g_clSetting.SleepTime = clSetting.SleepTime;
 		    }
 		    // Only negatives are rejected, so values above 1 are also stored.
-		    if ((clSetting.EnableCapture != null) && (clSetting.EnableCapture != "") && (0 <= int.Parse(clSetting.EnableCapture)))
+		    if ((clSetting.EnableCapture != null) && (clSetting.EnableCapture != "") && int.TryParse(clSetting.EnableCapture, out int iEnableCapture) && (0 <= iEnableCapture))
 		    {
 		        g_clSetting.EnableCapture = clSetting.EnableCapture;
 		    }

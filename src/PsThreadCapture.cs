@@ -107,6 +107,7 @@ namespace ValraRio
                     clThreadParamTbl.dialog.m_PalmSecureIf.DNET_PvAPI_GetErrorInfo(
                             clThreadResultTBL.errInfo);
                     clThreadParamTbl.dialog.Ps_Sample_Apl_CS_ErrorMessage(clThreadResultTBL.errInfo);
+                    clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(clThreadParamTbl.dialog.m_ModuleHandle, module_id);
                     goto END_OF_FUNC;
                 }
 
@@ -163,6 +164,13 @@ namespace ValraRio
                     catch (PalmSecureException ex)
                     {
                         MessageBox.Show(ex.Message + "Error No: " + ex.ErrNumber);
+                        clThreadResultTBL.result = PalmSecureConstant.DNET_BioAPI_ERRCODE_FUNCTION_FAILED;
+                        goto END_OF_FUNC;
+                    }
+                    catch (Exception ex)
+                    {
+                        // 出力先フォルダがない等でファイルを作れなかった
+                        MessageBox.Show(ex.Message);
                         clThreadResultTBL.result = PalmSecureConstant.DNET_BioAPI_ERRCODE_FUNCTION_FAILED;
                         goto END_OF_FUNC;
                     }

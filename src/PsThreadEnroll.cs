@@ -40,8 +40,8 @@ namespace ValraRio
 
                 var far = new List<int>();
 
-                // int.Parse throws on a non-numeric setting, and the outer catch handles that. The
-                // loop runs iLoopCount + 1 times, so a setting of 2 gives 3 attempts.
+                // ReadIni keeps only numeric settings, so int.Parse does not throw here. The loop
+                // runs iLoopCount + 1 times, so a setting of 2 gives 3 attempts.
                 int iLoopCount = int.Parse(PsFileAccessor.g_clSetting.NumberOfRetry);
                 uint pre_wait = 0;
 
@@ -159,6 +159,7 @@ namespace ValraRio
                         clThreadParamTbl.dialog.m_PalmSecureIf.DNET_PvAPI_GetErrorInfo(
                         clThreadResultTBL.errInfo);
                         clThreadParamTbl.dialog.Ps_Sample_Apl_CS_ErrorMessage(clThreadResultTBL.errInfo);
+                        clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(clThreadParamTbl.dialog.m_ModuleHandle, module_id);
                         break;
                     }
 
@@ -360,6 +361,9 @@ namespace ValraRio
                         far.Add(Score);
                     }
 
+                    // プロファイルOFFで上書きされる前にベリファイ結果を保持する
+                    int iVerifyResult = clThreadResultTBL.result;
+
                     // スコア通知プロファイルOFF
                     try
                     {
@@ -415,8 +419,10 @@ namespace ValraRio
                         break;
                     }
 
-                    if (clThreadResultTBL.result != PalmSecureConstant.DNET_BioAPI_OK)
+                    // ベリファイがエラーで抜けてきた場合も未登録なので失敗とする
+                    if (iVerifyResult != PalmSecureConstant.DNET_BioAPI_OK)
                     {
+                        clThreadResultTBL.authenticated = false;
                         break;
                     }
 
@@ -481,6 +487,7 @@ namespace ValraRio
             catch(Exception e)
             {
                 MessageBox.Show("Generic Error: " + e.Message);
+                clThreadResultTBL.authenticated = false;
             }
 
             // Written after the dialog update. A run that ends on an exception or a cancel records

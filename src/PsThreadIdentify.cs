@@ -50,8 +50,8 @@ namespace ValraRio
                     // BIRファイルの読み込み
                     try
                     {
-                        // A read failure stops loading. Later elements stay null, while
-                        // NumberOfMembers below still counts userCnt.
+                        // A file that cannot be read is shown and its user left out of both the
+                        // list and the population, so the two keep the same order.
                         using (FileStream fs = new FileStream(file_name, FileMode.Open))
                         {
                             byte[] buffer = new byte[fs.Length];
@@ -62,14 +62,17 @@ namespace ValraRio
                     catch (PalmSecureException ex)
                     {
                         MessageBox.Show(ex.Message + "Error No: " + ex.ErrNumber);
-                        break;
+                        list.RemoveAt(i--);
+                        userCnt--;
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.Message);
-                        break;
+                        list.RemoveAt(i--);
+                        userCnt--;
                     }
                 }
+                Array.Resize(ref BIR, (int)userCnt);
 
                 BIRArray.NumberOfMembers = userCnt;
                 BIRArray.Members = BIR;
@@ -77,8 +80,7 @@ namespace ValraRio
                 Population.Type = PalmSecureConstant.DNET_BioAPI_ARRAY_TYPE;
                 Population.BIRArray = BIRArray;
 
-                // As in enroll, the loop gives NumberOfRetry + 1 attempts, and a non-numeric value
-                // ends in the outer catch.
+                // As in enroll, the loop gives NumberOfRetry + 1 attempts.
                 int iLoopCount = int.Parse(PsFileAccessor.g_clSetting.NumberOfRetry);
                 for (int iLoop = 0; iLoop <= iLoopCount; iLoop++)
                 {

@@ -29,8 +29,7 @@ namespace ValraRio
 
             try
             {
-                // A non-numeric setting throws here and goes straight to the outer catch, before
-                // any attempt.
+                // ReadIni keeps only numeric settings, so this parse does not throw.
                 int retryCount = int.Parse(PsFileAccessor.g_clSetting.NumberOfRetry);
 
                 // The user ID is added once per run, not once per attempt.
@@ -45,8 +44,8 @@ namespace ValraRio
 
                 try
                 {
-                    // FileMode.Open throws if the template file is missing. The message is shown,
-                    // clInputBIR.BIR stays unassigned, and the loop still runs.
+                    // FileMode.Open throws if the template file is missing. The message is shown
+                    // and the verify ends as failed without an attempt.
                     fileObject = new FileStream(filePath, System.IO.FileMode.Open);
                     brData = new byte[fileObject.Length];
                     fileObject.Read(brData, 0, brData.Length);
@@ -56,10 +55,14 @@ namespace ValraRio
                 {
                     // デバイスからのデータ解析に失敗しました
                     MessageBox.Show(e1.Message + "Error No: " + e1.ErrNumber);
+                    clThreadParam.dialog.Ps_Sample_Apl_CS_EndVerify(ret);
+                    return;
                 }
                 catch (Exception e2)
                 {
                     MessageBox.Show(e2.Message);
+                    clThreadParam.dialog.Ps_Sample_Apl_CS_EndVerify(ret);
+                    return;
                 }
                 finally
                 {
@@ -186,9 +189,10 @@ namespace ValraRio
                 // スレッド終了
                 clThreadParam.dialog.Ps_Sample_Apl_CS_EndVerify(ret);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                MessageBox.Show("Generic Error: " + e.Message);
+                clThreadParam.dialog.Ps_Sample_Apl_CS_EndVerify(ret);
             }
         }
     }

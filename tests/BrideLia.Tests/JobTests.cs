@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ValraRio;
 using Xunit;
@@ -49,7 +50,18 @@ namespace BrideLia.Tests
             {
                 guidance.TextChanged += (s, e) => onGuidance(window, guidance.Text);
             }
+            // A message box that the job shows is closed, as a user presses its OK.
+            Timer closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != window).ToList())
+                {
+                    box.BeginInvoke(new MethodInvoker(box.Close));
+                }
+            };
+            closer.Start();
             Application.Run(window);
+            closer.Dispose();
             return File.ReadAllText(Path.Combine(OutputDir, "safe_space.swi"));
         }
 
@@ -106,6 +118,24 @@ namespace BrideLia.Tests
             Run(Palm("alice"), new[] { "ENROLL", "carol" });
 
             Assert.Equal("ERROR", Run(Palm("alice"), new[] { "IDENTIFY" }));
+        }
+
+        [Fact]
+        public void Enroll_TemplateThatCannotBeWrittenRecordsError()
+        {
+            Directory.Delete(DataDir, true);
+
+            Assert.Equal("ERROR", Run(Palm("alice"), new[] { "ENROLL", "alice" }));
+        }
+
+        [Fact]
+        public void Identify_MissingTemplateLeavesOthersIdentifiable()
+        {
+            Run(Palm("alice"), new[] { "ENROLL", "alice" });
+            Run(Palm("bob"), new[] { "ENROLL", "bob" });
+            File.Delete(Path.Combine(DataDir, string.Format("{0}{1}_alice.dat", PsDataManager.m_sensorType, PsDataManager.m_dataType)));
+
+            Assert.Equal("bob", Run(Palm("bob"), new[] { "IDENTIFY" }));
         }
 
         [Theory]

@@ -43,9 +43,11 @@ namespace BrideLia.Tests
         }
 
         [Fact]
-        public void ReadIni_NonNumericValueThrows()
+        public void ReadIni_NonNumericValueKeepsDefaultAndReadsTheRest()
         {
-            Assert.Throws<FormatException>(() => ReadIni("<SleepTime>on</SleepTime>"));
+            SettingData setting = ReadIni("<GuideMode>on</GuideMode><SleepTime>0</SleepTime>");
+
+            Assert.Equal(new[] { "0", "0" }, new[] { setting.GuideMode, setting.SleepTime });
         }
 
         [Fact]
