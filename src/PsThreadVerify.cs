@@ -115,30 +115,30 @@ namespace ValraRio
                     ret.retryCnt = retry;
 
                     //ベリファイ実行
-                    int module_index = 0;
-                    int callbackCtx = PalmSecureConstant.DNET_PvAPI_MATCHING_LEVEL_NORMAL;
-                    uint authEvt = PalmSecureConstant.DNET_BioAPI_FALSE;
-                    int idUser = 0;
-                    uint idSuccess = 0;
-                    int subFactorOfMatchedEntry = 0;
-                    int totalMatchedEntry = 0;
-                    int errInfo = 0;
+                    int bMaxFRRRequested = 0;
+                    int MatchingLevel = PalmSecureConstant.DNET_PvAPI_MATCHING_LEVEL_NORMAL;
+                    uint Continuous = PalmSecureConstant.DNET_BioAPI_FALSE;
+                    int bFARAchieved = 0;
+                    uint Result = 0;
+                    int Score = 0;
+                    int reserved = 0;
+                    int audit_data = 0;
 
                     try
                     {
                         ret.result = clThreadParam.dialog.m_PalmSecureIf.DNET_BioAPI_Verify(
                           clThreadParam.dialog.m_ModuleHandle,	// 生体認証デバイスエンジンハンドル
-                          ref module_index,						// 生体認証データベース識別子
-                          ref callbackCtx,						// ユーザーが指定する文脈情報
-                          ref authEvt,							// 認証イベント(BioAPIBool)
+                          ref bMaxFRRRequested,					// 本人排除率要求
+                          ref MatchingLevel,						// 照合レベル
+                          ref Continuous,							// 連続照合フラグ
                           clInputBIR,							// 入力BIR
-                          ref idUser,							// ユーザーID(BioAPIUnit ID)
-                          ref idSuccess,							// 認証に成功したユーザーID(BioAPIUnit ID)
-                          ref subFactorOfMatchedEntry,			// 認証に成功したエントリのSubFactor
-                          ref totalMatchedEntry,					// 認証に成功したエントリの総数
-                          (DNET_BioAPI_DATA)null,					// 認証情報(BioAPIData)
+                          ref bFARAchieved,						// 達成した他人受入率
+                          ref Result,								// 照合結果(BioAPIBool)
+                          ref Score,								// 照合スコア
+                          ref reserved,							// 予約
+                          null,									// ペイロード(BioAPIData)
                           0,										// タイムアウト(ms)
-                          ref errInfo								// デバイス固有のエラー情報(0x003XXXXX)
+                          ref audit_data							// 監査データ
                         );
                     }
                     catch (PalmSecureException e1)
@@ -177,7 +177,7 @@ namespace ValraRio
                     ret.info.data = new MemoryStream(clThreadParam.dialog.m_SilhouetteInfo.ToArray());
 
                     // マッチング結果判定
-                    if (idSuccess == PalmSecureConstant.DNET_BioAPI_TRUE)
+                    if (Result == PalmSecureConstant.DNET_BioAPI_TRUE)
                     {
                         // ベリファイ成功
                         ret.authenticated = true;
