@@ -33,10 +33,10 @@ namespace ValraRio
 
                 // Receives the BIR handle from Capture. GetBIRFromHandle and FreeBIRHandle must be
                 // given this same id.
-                int module_id = 0;
+                int bir_handle = 0;
                 int purpose = PalmSecureConstant.DNET_BioAPI_PURPOSE_VERIFY;        // 照合用データで取得する
                 int subtype = 0;
-                int rtncode = 0;
+                int audit_data = 0;
 
                 try
                 {
@@ -44,9 +44,9 @@ namespace ValraRio
                     clThreadResultTBL.result = clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_Capture(
                         clThreadParamTbl.dialog.m_ModuleHandle,
                         purpose,
-                        ref module_id,
+                        ref bir_handle,
                         subtype,
-                        ref rtncode);
+                        ref audit_data);
                 }
                 catch (PalmSecureException ex)
                 {
@@ -92,7 +92,7 @@ namespace ValraRio
                 {
                     clThreadResultTBL.result = clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_GetBIRFromHandle(
                         clThreadParamTbl.dialog.m_ModuleHandle,
-                        module_id,
+                        bir_handle,
                         clBioApiBir
                         );
                 }
@@ -107,7 +107,7 @@ namespace ValraRio
                     clThreadParamTbl.dialog.m_PalmSecureIf.DNET_PvAPI_GetErrorInfo(
                             clThreadResultTBL.errInfo);
                     clThreadParamTbl.dialog.Ps_Sample_Apl_CS_ErrorMessage(clThreadResultTBL.errInfo);
-                    clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(clThreadParamTbl.dialog.m_ModuleHandle, module_id);
+                    clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(clThreadParamTbl.dialog.m_ModuleHandle, bir_handle);
                     goto END_OF_FUNC;
                 }
 
@@ -118,7 +118,7 @@ namespace ValraRio
                     // BIR is still used below.
                     clThreadResultTBL.result = clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(
                         clThreadParamTbl.dialog.m_ModuleHandle,
-                        module_id);
+                        bir_handle);
                 }
                 catch (PalmSecureException ex)
                 {

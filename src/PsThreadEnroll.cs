@@ -35,7 +35,7 @@ namespace ValraRio
 
             try
             {
-                int module_id = 0;
+                int bir_handle = 0;
                 int result = PalmSecureConstant.DNET_BioAPI_OK;
 
                 var far = new List<int>();
@@ -88,15 +88,15 @@ namespace ValraRio
                     // リトライ回数をダイアログに渡す
                     clThreadResultTBL.retryCnt = iLoop;
 
-                    int load_shortint = 0;
+                    int audit_data = 0;
 
                     try
                     {
                         //登録の実行
                         clThreadResultTBL.result = clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_Enroll(
                             clThreadParamTbl.dialog.m_ModuleHandle,
-                            PalmSecureConstant.DNET_BioAPI_PURPOSE_VERIFY, null, ref module_id,
-                            null, 0, ref load_shortint);
+                            PalmSecureConstant.DNET_BioAPI_PURPOSE_VERIFY, null, ref bir_handle,
+                            null, 0, ref audit_data);
 
                     }
                     catch (PalmSecureException ex)
@@ -143,7 +143,7 @@ namespace ValraRio
                     {
                         clThreadResultTBL.result = clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_GetBIRFromHandle(
                             clThreadParamTbl.dialog.m_ModuleHandle,
-                            module_id,
+                            bir_handle,
                             clBioApiBir
                             );
                        
@@ -159,7 +159,7 @@ namespace ValraRio
                         clThreadParamTbl.dialog.m_PalmSecureIf.DNET_PvAPI_GetErrorInfo(
                         clThreadResultTBL.errInfo);
                         clThreadParamTbl.dialog.Ps_Sample_Apl_CS_ErrorMessage(clThreadResultTBL.errInfo);
-                        clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(clThreadParamTbl.dialog.m_ModuleHandle, module_id);
+                        clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(clThreadParamTbl.dialog.m_ModuleHandle, bir_handle);
                         break;
                     }
 
@@ -170,7 +170,7 @@ namespace ValraRio
                         // calls and the file write.
                         clThreadResultTBL.result = clThreadParamTbl.dialog.m_PalmSecureIf.DNET_BioAPI_FreeBIRHandle(
                             clThreadParamTbl.dialog.m_ModuleHandle,
-                            module_id);
+                            bir_handle);
                     }
                     catch (PalmSecureException ex)
                     {
@@ -308,7 +308,7 @@ namespace ValraRio
                         int bFARAchieved                                    = 0;
                         uint Result                                         = 0;
                         int Score                                           = 0;
-                        int load_int                                        = 0;
+                        int reserved                                        = 0;
 
                         try
                         {
@@ -321,8 +321,8 @@ namespace ValraRio
                                 ref bFARAchieved,
                                 ref Result,
                                 ref Score,
-                                ref load_int,
-                                null, 0, ref load_shortint);
+                                ref reserved,
+                                null, 0, ref audit_data);
                         }
                         catch (PalmSecureException ex)
                         {

@@ -160,7 +160,7 @@ namespace ValraRio
 
                     uint bFARAchieved = PalmSecureConstant.DNET_BioAPI_FALSE;
                     uint MaxSize = 0;
-                    int load_shortint = 0;
+                    int audit_data = 0;
 
                     // MaxResults sets the candidate capacity passed to Identify. uint.Parse throws
                     // on a negative or non-numeric value.
@@ -180,7 +180,7 @@ namespace ValraRio
                             (uint)Candidate.Length, // 出力する最大識別候補数
                             ref MaxSize, // 実際の出力候補数
                             Candidate, // 識別候補配列
-                            0, ref load_shortint);
+                            0, ref audit_data);
                     }
                     catch (PalmSecureException ex)
                     {
