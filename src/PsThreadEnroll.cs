@@ -36,7 +36,7 @@ namespace ValraRio
             try
             {
                 int bir_handle = 0;
-                int result = PalmSecureConstant.DNET_BioAPI_OK;
+                int score = 0;
 
                 var far = new List<int>();
 
@@ -126,7 +126,7 @@ namespace ValraRio
                     }
 
                     //認証結果の一致度を取得
-                    result = (int)clThreadParamTbl.dialog.m_NotifiedScore;
+                    score = (int)clThreadParamTbl.dialog.m_NotifiedScore;
 
                     //シルエット情報を取得
                     if (clThreadResultTBL.info.data != null)
@@ -481,7 +481,7 @@ namespace ValraRio
                 }
                 // Reached after every break from the retry loop. It is skipped only when an
                 // exception reaches the outer catch.
-                clThreadParamTbl.dialog.Ps_Sample_Apl_CS_EndEnroll(clThreadResultTBL, (int)result);
+                clThreadParamTbl.dialog.Ps_Sample_Apl_CS_EndEnroll(clThreadResultTBL, score);
             }
 
             catch(Exception e)
