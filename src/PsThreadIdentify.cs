@@ -159,7 +159,7 @@ namespace ValraRio
                     uint Continuous = PalmSecureConstant.DNET_BioAPI_FALSE;
 
                     uint bFARAchieved = PalmSecureConstant.DNET_BioAPI_FALSE;
-                    uint MaxSize = 0;
+                    uint NumberOfResults = 0;
                     int audit_data = 0;
 
                     // MaxResults sets the candidate capacity passed to Identify. uint.Parse throws
@@ -178,7 +178,7 @@ namespace ValraRio
                             Population, // 照合対象の母集団
                             ref bFARAchieved,
                             (uint)Candidate.Length, // 出力する最大識別候補数
-                            ref MaxSize, // 実際の出力候補数
+                            ref NumberOfResults, // 実際の出力候補数
                             Candidate, // 識別候補配列
                             0, ref audit_data);
                     }
@@ -237,16 +237,16 @@ namespace ValraRio
 
                     // 認証成功処理
 
-                    if (0 == MaxSize) // 認証失敗
+                    if (0 == NumberOfResults) // 認証失敗
                     {
                         // No candidate means no match, so the next attempt is tried.
                         continue;
                     }
                     else
                     {
-                        if (MaxSize >= 1)
+                        if (NumberOfResults >= 1)
                         {
-                            for (int i = 0; i < MaxSize; i++)
+                            for (int i = 0; i < NumberOfResults; i++)
                             {
                                 // BIRInArray indexes the population, which has the same order as
                                 // list.
@@ -255,7 +255,7 @@ namespace ValraRio
                             }
 
                             // 候補が二つ以上でスコアが近い場合は、認証失敗として処理する
-                            if (MaxSize > 1 && Math.Abs((int)Candidate[0].FARAchieved - (int)Candidate[1].FARAchieved) < 3000)
+                            if (NumberOfResults > 1 && Math.Abs((int)Candidate[0].FARAchieved - (int)Candidate[1].FARAchieved) < 3000)
                             {
                                 continue;
                             }
