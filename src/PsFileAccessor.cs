@@ -483,8 +483,7 @@ namespace ValraRio
 		{
 			// These getters read g_clLang at call time. They return the language file's text after
 			// ReadLang succeeds, and the English defaults before that.
-			string ErrorMessageTitle = PsFileAccessor.g_clLang.ErrorMessage.AplErrorTitle;
-			return ErrorMessageTitle;
+			return PsFileAccessor.g_clLang.ErrorMessage.AplErrorTitle;
 		}
 
 		/// <summary>
@@ -553,8 +552,7 @@ namespace ValraRio
 		/// </summary>
 		public string Ps_Sample_Apl_CS_GetApiErrorTitle()
 		{
-			string ErrorMessageTitle = PsFileAccessor.g_clLang.ErrorMessage.LibErrorTitle;
-			return ErrorMessageTitle;
+			return PsFileAccessor.g_clLang.ErrorMessage.LibErrorTitle;
 		}
 
 		/// <summary>
@@ -562,8 +560,7 @@ namespace ValraRio
 		/// </summary>
 		public string Ps_Sample_Apl_CS_GetApiErrorLevel()
 		{
-			string strErrorLevel = PsFileAccessor.g_clLang.ErrorMessage.LibErrorLevel;
-			return strErrorLevel;
+			return PsFileAccessor.g_clLang.ErrorMessage.LibErrorLevel;
 		}
 		
 		/// <summary>
@@ -571,8 +568,7 @@ namespace ValraRio
 		/// </summary>
 		public string Ps_Sample_Apl_CS_GetApiErrorCode()
 		{
-			string strErrorCode = PsFileAccessor.g_clLang.ErrorMessage.LibErrorCode;				
-			return strErrorCode;
+			return PsFileAccessor.g_clLang.ErrorMessage.LibErrorCode;
 		}
 		
 		/// <summary>
@@ -580,8 +576,7 @@ namespace ValraRio
 		/// </summary>
 		public string Ps_Sample_Apl_CS_GetApiErrorDetail()
 		{
-			string strErrorDetail = PsFileAccessor.g_clLang.ErrorMessage.LibErrorDetail;
-			return strErrorDetail;
+			return PsFileAccessor.g_clLang.ErrorMessage.LibErrorDetail;
 		}
 	}			
 }
