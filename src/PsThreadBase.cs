@@ -38,16 +38,16 @@ namespace ValraRio
 		/// </summary>
 		public void cleanFile() {
 			//PalmSecureOutputファイルパス
-			string inputFilePath = String.Format(@"{0}\safe_space.swi", OUTPUT_FILE_PATH);
+			string outputFilePath = String.Format(@"{0}\safe_space.swi", OUTPUT_FILE_PATH);
 			//ファイルが存在していない時にファイルを作る
-			if (!System.IO.File.Exists(inputFilePath))
+			if (!System.IO.File.Exists(outputFilePath))
 			{
 				// File.Create returns an open stream. Closing it releases the handle so the write
 				// below can open the file.
-				System.IO.File.Create(inputFilePath).Close();
+				System.IO.File.Create(outputFilePath).Close();
 			}
 
-			System.IO.File.WriteAllText(inputFilePath, string.Empty);
+			System.IO.File.WriteAllText(outputFilePath, string.Empty);
 		}
 		/// <summary>
 		/// 引数で値を受け取りファイルに書き込みを行う
@@ -55,15 +55,15 @@ namespace ValraRio
 		public void saveFile(string msg)
 		{
 			//PalmSecureOutputファイルパス
-			string inputFilePath = String.Format(@"{0}\safe_space.swi", OUTPUT_FILE_PATH);
+			string outputFilePath = String.Format(@"{0}\safe_space.swi", OUTPUT_FILE_PATH);
 			//ファイルが存在していない時にファイルを作る
-			if (!System.IO.File.Exists(inputFilePath))
+			if (!System.IO.File.Exists(outputFilePath))
 			{
-				System.IO.File.Create(inputFilePath).Close();
+				System.IO.File.Create(outputFilePath).Close();
 			}
 
 			// Overwrites the whole file, so it only ever holds the latest message.
-			System.IO.File.WriteAllText(inputFilePath, msg);
+			System.IO.File.WriteAllText(outputFilePath, msg);
 		}
 
 
